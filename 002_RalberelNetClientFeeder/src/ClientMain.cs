@@ -229,11 +229,9 @@ namespace Ralberel.Net.Client.Feeder
 						// Sauve la trace dans un fichier temporaire.
 						if (File.Exists("trace.log"))
 						{
-							// Deleted with lowercase "trace.log" but written as "Trace.log"; the
-							// match relies on the file system ignoring case.
 							File.Delete("trace.log");
 						}
-						using (StreamWriter file = new StreamWriter("Trace.log"))
+						using (StreamWriter file = new StreamWriter("trace.log"))
 						{
 							file.Write(TraceString);
 						}
@@ -308,9 +306,7 @@ namespace Ralberel.Net.Client.Feeder
 
 		private void script_Report(string message)
 		{
-			// Uses the 12-hour "hh" format without AM/PM, unlike the 24-hour "HH" in the transfer
-			// log.
-			Trace.WriteLine(DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss") + " - " + message);
+			Trace.WriteLine(DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss") + " - " + message);
 			Console.Write(message);
 			TraceString += message + "\r\n";
 		}

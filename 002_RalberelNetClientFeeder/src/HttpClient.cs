@@ -211,8 +211,8 @@ namespace Ralberel.Net.Client.Feeder
 					// Create the file path
 					//
 					string tempFile = Path.Combine(System.Environment.CurrentDirectory, Guid.NewGuid().ToString() + ".tmp");
-					string importPath = Albeza.Tools.Utils.MakeFilePath(new string[] {_httpConnection.RootPath, tmp[0], importFolder});
-					string filePath = Albeza.Tools.Utils.MakeFilePath(new string[] {importPath, tmp[1]});
+					string importPath = Albeza.Tools.Utils.MakeFilePath(new string[] {_httpConnection.RootPath, tmp[0], importFolder}, Path.DirectorySeparatorChar == '/');
+					string filePath = Albeza.Tools.Utils.MakeFilePath(new string[] {importPath, tmp[1]}, Path.DirectorySeparatorChar == '/');
 
 					// Both the client folder and the file must stay inside the root before
 					// anything is written.

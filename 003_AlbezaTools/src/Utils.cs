@@ -13,8 +13,8 @@ namespace Albeza.Tools
 	public class Utils
 	{
 		/// <summary>
-		/// Removes every span from startZone through the next endZone, markers included. newZone is
-		/// never inserted. Matching is case- and culture-sensitive (string.IndexOf). A startZone
+		/// Replaces every span from startZone through the next endZone, markers included, with
+		/// newZone. Matching is case- and culture-sensitive (string.IndexOf). A startZone
 		/// with no endZone after it ends the loop and leaves the rest unchanged.
 		/// </summary>
 		public static string ReplaceZone(string original, string startZone, string endZone, string newZone) {			
@@ -30,18 +30,17 @@ namespace Albeza.Tools
 				
 				// endAt now points at the last character of endZone, so Substring(endAt+1) keeps
 				// what follows it. Example: "a[x]b" with "[" and "]" gives startAt 1 and endAt 3,
-				// so the result is "a" + "b".
+				// so the result is "a" + newZone + "b".
 				if (endAt > 0)
 					endAt += endZone.Length-1;
 				else
 					startAt = -1;
 				
 				if (endAt > 0 && startAt >= 0) {
-					original = original.Substring(0, startAt)
+					original = original.Substring(0, startAt) + newZone
 						+ original.Substring(endAt+1, (original.Length-endAt-1));
-					// The search resumes at the cut point, so text that joins up after a removal
-					// can start another zone.
-					startAt = original.IndexOf(startZone, startAt);					
+					// The search resumes after the inserted text, so newZone is never searched.
+					startAt = original.IndexOf(startZone, startAt + newZone.Length);					
 				}
 			}
 			return original;
@@ -136,11 +135,11 @@ namespace Albeza.Tools
 		/// <param name="charCount">longueur de la chaine</param>
 		/// <returns>Chaine de caractères aléatoires</returns>
 		public static string GetRandomNumber(Random random, int charCount) {
-			// random.Next(0, 9) has an exclusive upper bound, so each digit is 0 to 8. charCount
+			// random.Next(0, 10) has an exclusive upper bound, so each digit is 0 to 9. charCount
 			// of zero or less gives "".
 			string res = "";
 			while (res.Length < charCount)
-				res += random.Next(0, 9).ToString();
+				res += random.Next(0, 10).ToString();
 			return res;
 		}
 
@@ -171,14 +170,14 @@ namespace Albeza.Tools
 		/// <param name="charCount">longueur de la chaine</param>
 		/// <returns>Chaine de caractères aléatoires</returns>
 		public static string GetRandomChars(Random random, int charCount) {
-			// Draws ASCII codes in the range 65 to 121, because Next's upper bound is exclusive.
-			// 'z' (122) is never produced.
+			// Draws ASCII codes in the range 65 to 122 ('A' to 'z'), because Next's upper bound is
+			// exclusive.
 			int c = 0; // compteur de lettres
 			System.Text.ASCIIEncoding asci = new System.Text.ASCIIEncoding();
 			// A negative charCount makes this allocation throw. Zero gives "".
 			byte[] byteArray = new byte[charCount];
 			while (c < charCount) {
-				byte b = Convert.ToByte(random.Next(65, 122));
+				byte b = Convert.ToByte(random.Next(65, 123));
 				// Codes 91 to 96 are punctuation between "Z" and "a", so they are skipped.
 				if ((b < 91) || (b > 96)) {
 					// Leaves out 73 and 108 ("I" and "l").
@@ -249,9 +248,8 @@ namespace Albeza.Tools
 		/// <param name="dDate">Date</param>
 		/// <returns>Numéro de semaine</returns>
 		public static int WeekOfYear(DateTime dDate) {
-			// The start of the year comes from the current date, not from dDate's year.
-			DateTime now = DateTime.Now;
-			DateTime beginYear = new DateTime(now.Year, 1, 1);
+			// The start of the year comes from dDate's year.
+			DateTime beginYear = new DateTime(dDate.Year, 1, 1);
 			
 			int firstDay = (int)beginYear.DayOfWeek;
 			// firstWeekDay is the day of the year on which the first Sunday falls. DayOfWeek

@@ -56,7 +56,9 @@ namespace Albeza.Tools.Data
 		// for IEnumerable
 		public IEnumerator	GetEnumerator ()
 		{
-			// The collection is its own enumerator, so the position lives in _currentIndex.
+			// The collection is its own enumerator, so the position lives in _currentIndex and
+			// starts over for each enumeration.
+			Reset();
 			return this;
 		}
 		
@@ -74,7 +76,9 @@ namespace Albeza.Tools.Data
 		}
 		
 		public void Reset()
-		{}
+		{
+			_currentIndex = -1;
+		}
 		
 		public Parameter Identity
 		{
