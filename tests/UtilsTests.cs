@@ -205,10 +205,26 @@ namespace BackEnd.Tests
 		[Fact]
 		public void GetAppConfigPrefersTheMachineKey()
 		{
-			Assert.Equal("machine", Utils.GetAppConfig("Setting", "TESTHOST"));
-			Assert.Equal("plain", Utils.GetAppConfig("Setting", "OTHERHOST"));
-			Assert.Equal("plain", Utils.GetAppConfig("Setting"));
-			Assert.Null(Utils.GetAppConfig("Missing"));
+			// The runner keeps the tests in its own domain, so the settings of this assembly's
+			// config file are read in a domain of their own.
+			AppDomainSetup setup = new AppDomainSetup();
+			setup.ApplicationBase = System.IO.Path.GetDirectoryName(typeof(Utils).Assembly.Location);
+			setup.ConfigurationFile = typeof(UtilsConversionTests).Assembly.Location + ".config";
+			AppDomain domain = AppDomain.CreateDomain("AppConfig", null, setup);
+			try
+			{
+				domain.DoCallBack(ReadAppConfig);
+				Assert.Equal(new string[] {"machine", "plain", "plain", null}, (string[]) domain.GetData("values"));
+			}
+			finally
+			{
+				AppDomain.Unload(domain);
+			}
+		}
+
+		static void ReadAppConfig()
+		{
+			AppDomain.CurrentDomain.SetData("values", new string[] {Utils.GetAppConfig("Setting", "TESTHOST"), Utils.GetAppConfig("Setting", "OTHERHOST"), Utils.GetAppConfig("Setting"), Utils.GetAppConfig("Missing")});
 		}
 	}
 }
