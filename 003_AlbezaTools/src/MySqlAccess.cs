@@ -249,7 +249,7 @@ namespace Albeza.Tools
 			{
 				// Эхлээд командын объект дотор параметрүүдээ хийнэ
 				if(!param.IsIdentity || (int)param.Value != 0)
-					command.Parameters.Add("?"+param.Name, param.Value);
+					command.Parameters.AddWithValue("?"+param.Name, param.Value);
 
 				// identity утга харгалзах таблицын primary key байгаа бол түүнийг update болон insert дээр оруулахгүй
 				if(!param.IsIdentity) 

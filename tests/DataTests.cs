@@ -1,0 +1,173 @@
+using System;
+using System.Data;
+using System.Data.Odbc;
+using Albeza.Tools;
+using Albeza.Tools.Data;
+using MySql.Data.MySqlClient;
+using Xunit;
+
+namespace BackEnd.Tests
+{
+	public class ParameterCollectionTests
+	{
+		[Fact]
+		public void EachEnumerationStartsFromTheFirstParameter()
+		{
+			ParameterCollection parameters = new ParameterCollection();
+			parameters.Add("Id", 0, true);
+			parameters.Add("Name", "a");
+
+			int first = 0, second = 0;
+			foreach (Parameter parameter in parameters) first++;
+			foreach (Parameter parameter in parameters) second++;
+
+			Assert.Equal(2, first);
+			Assert.Equal(2, second);
+			Assert.Equal("Id", parameters.Identity.Name);
+		}
+	}
+
+	/// <summary>
+	/// MySqlAccess on the MariaDB server that run.sh starts.
+	/// </summary>
+	public class MySqlAccessTests : IDisposable
+	{
+		MySqlAccess _access = new MySqlAccess(Environment.GetEnvironmentVariable("MYSQL_CS"));
+
+		public MySqlAccessTests()
+		{
+			_access.ExecuteCommand("DROP TABLE IF EXISTS Item");
+			_access.ExecuteCommand("CREATE TABLE Item (Id INT AUTO_INCREMENT PRIMARY KEY, Name VARCHAR(50), Qty INT)");
+		}
+
+		public void Dispose()
+		{
+			_access.Dispose();
+		}
+
+		MySqlCommand Insert(string name, int qty)
+		{
+			MySqlCommand command = new MySqlCommand("INSERT INTO Item (Name, Qty) VALUES (?name, ?qty)");
+			command.Parameters.AddWithValue("?name", name);
+			command.Parameters.AddWithValue("?qty", qty);
+			return command;
+		}
+
+		[Fact]
+		public void ExecuteReadsTheInsertedRows()
+		{
+			_access.ExecuteCommand(Insert("bolt", 3));
+			_access.ExecuteCommand(Insert("nut", 5));
+
+			DataTable table = _access.Execute("SELECT Name, Qty FROM Item ORDER BY Id");
+			Assert.Equal(2, table.Rows.Count);
+			Assert.Equal("nut", table.Rows[1]["Name"]);
+			Assert.Equal("bolt", _access.ExecuteRow("SELECT Name FROM Item ORDER BY Id")["Name"]);
+
+			MySqlCommand select = new MySqlCommand("SELECT Name, Qty FROM Item WHERE Qty > ?qty");
+			select.Parameters.AddWithValue("?qty", 4);
+			Assert.Equal(5, _access.ExecuteRow(select)["Qty"]);
+			Assert.Throws<IndexOutOfRangeException>(() => _access.ExecuteRow("SELECT Name FROM Item WHERE Id < 0"));
+		}
+
+		[Fact]
+		public void ExecuteScalarOnTextAndCommand()
+		{
+			_access.ExecuteCommand(Insert("bolt", 3));
+			_access.ExecuteCommand(Insert("nut", 5));
+
+			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
+			MySqlCommand sum = new MySqlCommand("SELECT SUM(Qty) FROM Item WHERE Name <> ?name");
+			sum.Parameters.AddWithValue("?name", "nut");
+			Assert.Equal(3, _access.ExecuteScalar(sum));
+			Exception error = Assert.Throws<Exception>(() => _access.ExecuteScalar("SELECT COUNT(*) FROM Missing"));
+			Assert.IsType<MySqlException>(error.InnerException);
+		}
+
+		[Fact]
+		public void DataCommandInsertsThenUpdates()
+		{
+			_access.ExecuteCommand(Insert("first", 1));
+			DataCommand dataCommand = new DataCommand("Item");
+			Parameter id = dataCommand.Parameters.Add("Id", 0, true);
+			Parameter name = dataCommand.Parameters.Add("Name", "washer");
+			dataCommand.Parameters.Add("Qty", 7);
+
+			int newId = _access.ExecuteScalar(dataCommand);
+			Assert.Equal(2, newId);
+
+			id.Value = newId;
+			name.Value = "o'ring";
+			Assert.Equal(newId, _access.ExecuteScalar(dataCommand));
+
+			DataRow row = _access.ExecuteRow("SELECT Name, Qty FROM Item WHERE Id = 2");
+			Assert.Equal("o'ring", row["Name"]);
+			Assert.Equal(7, row["Qty"]);
+			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
+		}
+
+		[Fact]
+		public void RolledBackTransactionLeavesNoRow()
+		{
+			MySqlTransaction transaction = _access.BeginTransaction("insert");
+			MySqlCommand command = Insert("bolt", 3);
+			command.Transaction = transaction;
+			_access.ExecuteCommand(command);
+			transaction.Rollback();
+
+			Assert.Equal(0, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
+		}
+	}
+
+	/// <summary>
+	/// OdbcAccess through unixODBC and the MariaDB driver, on the same server.
+	/// </summary>
+	public class OdbcAccessTests : IDisposable
+	{
+		OdbcAccess _access = new OdbcAccess(Environment.GetEnvironmentVariable("ODBC_CS"));
+
+		public OdbcAccessTests()
+		{
+			_access.ExecuteCommand("DROP TABLE IF EXISTS Part");
+			_access.ExecuteCommand("CREATE TABLE Part (Id INT AUTO_INCREMENT PRIMARY KEY, Name VARCHAR(50), Qty INT)");
+		}
+
+		public void Dispose()
+		{
+			_access.Dispose();
+		}
+
+		OdbcCommand Command(string commandText, params object[] values)
+		{
+			OdbcCommand command = new OdbcCommand(commandText);
+			foreach (object value in values)
+			{
+				command.Parameters.AddWithValue("?", value);
+			}
+			return command;
+		}
+
+		[Fact]
+		public void CommandsWriteAndExecuteReads()
+		{
+			_access.ExecuteCommand(Command("INSERT INTO Part (Name, Qty) VALUES (?, ?)", "gear", 2));
+			_access.ExecuteCommand(Command("INSERT INTO Part (Name, Qty) VALUES (?, ?)", "belt", 4));
+
+			DataTable table = _access.Execute(Command("SELECT Name, Qty FROM Part WHERE Qty > ? ORDER BY Id", 1));
+			Assert.Equal(2, table.Rows.Count);
+			Assert.Equal("belt", table.Rows[1]["Name"]);
+			Assert.Equal(4, Convert.ToInt32(table.Rows[1]["Qty"]));
+		}
+
+		[Fact]
+		public void ExecuteScalarOnTextAndCommand()
+		{
+			_access.ExecuteCommand(Command("INSERT INTO Part (Name, Qty) VALUES (?, ?)", "gear", 2));
+
+			Assert.Equal(1, _access.ExecuteScalar("SELECT COUNT(*) FROM Part"));
+			Assert.Equal(2, _access.ExecuteScalar(Command("SELECT Qty FROM Part WHERE Name = ?", "gear")));
+			Exception error = Assert.Throws<Exception>(() => _access.ExecuteCommand("INSERT INTO Missing VALUES (1)"));
+			Assert.IsType<OdbcException>(error.InnerException);
+		}
+	}
+}
