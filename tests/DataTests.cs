@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.Odbc;
+using System.Data.SqlClient;
 using Albeza.Tools;
 using Albeza.Tools.Data;
 using MySql.Data.MySqlClient;
@@ -168,6 +169,113 @@ namespace BackEnd.Tests
 			Assert.Equal(2, _access.ExecuteScalar(Command("SELECT Qty FROM Part WHERE Name = ?", "gear")));
 			Exception error = Assert.Throws<Exception>(() => _access.ExecuteCommand("INSERT INTO Missing VALUES (1)"));
 			Assert.IsType<OdbcException>(error.InnerException);
+		}
+	}
+
+	/// <summary>
+	/// DataAccess through SqlClient on the SQL Server stand-in that run.sh starts.
+	/// </summary>
+	public class DataAccessTests : IDisposable
+	{
+		DataAccess _access = new DataAccess(Environment.GetEnvironmentVariable("SQLSERVER_CS"));
+
+		public DataAccessTests()
+		{
+			_access.ExecuteCommand("DROP TABLE IF EXISTS Item");
+			_access.ExecuteCommand("CREATE TABLE Item (Id INT IDENTITY(1,1) PRIMARY KEY, Name NVARCHAR(50), Qty INT, Added DATETIME)");
+		}
+
+		public void Dispose()
+		{
+			_access.Dispose();
+		}
+
+		SqlCommand Insert(string name, int qty)
+		{
+			SqlCommand command = new SqlCommand("INSERT INTO Item (Name, Qty, Added) VALUES (@Name, @Qty, @Added)");
+			command.Parameters.AddWithValue("@Name", name);
+			command.Parameters.AddWithValue("@Qty", qty);
+			command.Parameters.AddWithValue("@Added", new DateTime(2024, 4, 3, 10, 20, 30));
+			return command;
+		}
+
+		[Fact]
+		public void ExecuteReadsTheInsertedRows()
+		{
+			_access.ExecuteCommand(Insert("bolt", 3));
+			_access.ExecuteCommand(Insert("nut", 5));
+
+			DataTable table = _access.Execute("SELECT Name, Qty, Added FROM Item ORDER BY Id");
+			Assert.Equal(2, table.Rows.Count);
+			Assert.Equal("nut", table.Rows[1]["Name"]);
+			Assert.Equal("2024-04-03 10:20:30.000", table.Rows[1]["Added"]);
+			Assert.Equal("bolt", _access.ExecuteRow("SELECT Name FROM Item ORDER BY Id")["Name"]);
+
+			SqlCommand select = new SqlCommand("SELECT Name, Qty FROM Item WHERE Qty > @Qty AND Name <> @Name");
+			select.Parameters.AddWithValue("@Qty", 2);
+			select.Parameters.AddWithValue("@Name", "bolt");
+			Assert.Equal(5, _access.ExecuteRow(select)["Qty"]);
+			Assert.Single(_access.Execute(select).Rows);
+		}
+
+		[Fact]
+		public void ExecuteScalarOnTextAndCommand()
+		{
+			_access.ExecuteCommand(Insert("bolt", 3));
+			_access.ExecuteCommand(Insert("nut", 5));
+
+			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
+			SqlCommand sum = new SqlCommand("SELECT SUM(Qty) FROM Item WHERE Name <> @Name");
+			sum.Parameters.AddWithValue("@Name", "nut");
+			Assert.Equal(3, _access.ExecuteScalar(sum));
+		}
+
+		[Fact]
+		public void FailingStatementIsWrapped()
+		{
+			Exception error = Assert.Throws<Exception>(() => _access.Execute("SELECT Name FROM Missing"));
+			Assert.Equal("Error dureing the procession of the execute.", error.Message);
+			Assert.IsType<SqlException>(error.InnerException);
+			error = Assert.Throws<Exception>(() => _access.ExecuteScalar("SELECT COUNT(*) FROM Missing"));
+			Assert.IsType<SqlException>(error.InnerException);
+		}
+
+		[Fact]
+		public void DataCommandInsertsThenUpdates()
+		{
+			_access.ExecuteCommand(Insert("first", 1));
+			DataCommand dataCommand = new DataCommand("Item");
+			Parameter id = dataCommand.Parameters.Add("Id", 0, true);
+			Parameter name = dataCommand.Parameters.Add("Name", "washer");
+			dataCommand.Parameters.Add("Qty", 7);
+
+			int newId = _access.ExecuteScalar(dataCommand);
+			Assert.Equal(2, newId);
+
+			id.Value = newId;
+			name.Value = "o'ring";
+			Assert.Equal(newId, _access.ExecuteScalar(dataCommand));
+
+			DataRow row = _access.ExecuteRow("SELECT Name, Qty FROM Item WHERE Id = 2");
+			Assert.Equal("o'ring", row["Name"]);
+			Assert.Equal(7, row["Qty"]);
+			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
+		}
+
+		[Fact]
+		public void TransactionCommitsAndRollsBack()
+		{
+			foreach (bool commit in new bool[] {true, false})
+			{
+				SqlTransaction transaction = _access.BeginTransaction("insert");
+				SqlCommand command = Insert(commit ? "kept" : "dropped", 1);
+				command.Transaction = transaction;
+				_access.ExecuteCommand(command);
+				if (commit) transaction.Commit(); else transaction.Rollback();
+			}
+
+			Assert.Equal("kept", _access.ExecuteRow("SELECT Name FROM Item")["Name"]);
+			Assert.Equal(1, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
 		}
 	}
 }
