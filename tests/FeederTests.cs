@@ -88,6 +88,7 @@ namespace BackEnd.Tests
 			Write(Path.Combine(_serverData, "B", "waiting", "in2.edi"), "order 2\n\u00e9");
 			Write(Path.Combine(_folder, "root", "A", "export", "out1.edi"), "invoice 1");
 			Write(Path.Combine(_folder, "root", "B", "export", "out2.edi"), "invoice 2");
+			DateTime started = DateTime.Now;
 
 			new ClientMain().Start();
 
@@ -104,6 +105,9 @@ namespace BackEnd.Tests
 			// One pass only: a clean run does not retry.
 			Assert.Single(Regex.Matches(ApplicationLog(), "Connection name: test"));
 			Assert.DoesNotContain("An error occurs", ApplicationLog());
+			// Application.log stamps in 24-hour time, as the transfer log does.
+			DateTime stamp = DateTime.ParseExact(ApplicationLog().Substring(0, 19), "yyyy/MM/dd HH:mm:ss", null);
+			Assert.InRange(stamp, started.AddSeconds(-1), DateTime.Now);
 		}
 
 		[Fact]
