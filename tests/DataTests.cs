@@ -26,6 +26,29 @@ namespace BackEnd.Tests
 			Assert.Equal(2, second);
 			Assert.Equal("Id", parameters.Identity.Name);
 		}
+
+		/// <summary>
+		/// ExecuteScalar(DataCommand) of an access class inserts a row to table Item, which holds
+		/// one row already, then updates it through the same command.
+		/// </summary>
+		public static void InsertThenUpdate(Func<DataCommand, int> executeScalar, Func<string, DataRow> executeRow)
+		{
+			DataCommand dataCommand = new DataCommand("Item");
+			Parameter id = dataCommand.Parameters.Add("Id", 0, true);
+			Parameter name = dataCommand.Parameters.Add("Name", "washer");
+			dataCommand.Parameters.Add("Qty", 7);
+
+			int newId = executeScalar(dataCommand);
+			Assert.Equal(2, newId);
+
+			id.Value = newId;
+			name.Value = "o'ring";
+			Assert.Equal(newId, executeScalar(dataCommand));
+
+			DataRow row = executeRow("SELECT Name, Qty FROM Item WHERE Id = 2");
+			Assert.Equal("o'ring", row["Name"]);
+			Assert.Equal(7, row["Qty"]);
+		}
 	}
 
 	/// <summary>
@@ -89,21 +112,7 @@ namespace BackEnd.Tests
 		public void DataCommandInsertsThenUpdates()
 		{
 			_access.ExecuteCommand(Insert("first", 1));
-			DataCommand dataCommand = new DataCommand("Item");
-			Parameter id = dataCommand.Parameters.Add("Id", 0, true);
-			Parameter name = dataCommand.Parameters.Add("Name", "washer");
-			dataCommand.Parameters.Add("Qty", 7);
-
-			int newId = _access.ExecuteScalar(dataCommand);
-			Assert.Equal(2, newId);
-
-			id.Value = newId;
-			name.Value = "o'ring";
-			Assert.Equal(newId, _access.ExecuteScalar(dataCommand));
-
-			DataRow row = _access.ExecuteRow("SELECT Name, Qty FROM Item WHERE Id = 2");
-			Assert.Equal("o'ring", row["Name"]);
-			Assert.Equal(7, row["Qty"]);
+			ParameterCollectionTests.InsertThenUpdate(_access.ExecuteScalar, _access.ExecuteRow);
 			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
 		}
 
@@ -244,21 +253,7 @@ namespace BackEnd.Tests
 		public void DataCommandInsertsThenUpdates()
 		{
 			_access.ExecuteCommand(Insert("first", 1));
-			DataCommand dataCommand = new DataCommand("Item");
-			Parameter id = dataCommand.Parameters.Add("Id", 0, true);
-			Parameter name = dataCommand.Parameters.Add("Name", "washer");
-			dataCommand.Parameters.Add("Qty", 7);
-
-			int newId = _access.ExecuteScalar(dataCommand);
-			Assert.Equal(2, newId);
-
-			id.Value = newId;
-			name.Value = "o'ring";
-			Assert.Equal(newId, _access.ExecuteScalar(dataCommand));
-
-			DataRow row = _access.ExecuteRow("SELECT Name, Qty FROM Item WHERE Id = 2");
-			Assert.Equal("o'ring", row["Name"]);
-			Assert.Equal(7, row["Qty"]);
+			ParameterCollectionTests.InsertThenUpdate(_access.ExecuteScalar, _access.ExecuteRow);
 			Assert.Equal(2, _access.ExecuteScalar("SELECT COUNT(*) FROM Item"));
 		}
 
