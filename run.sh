@@ -3,7 +3,7 @@
 #   bash run.sh test     installs, builds, starts every service and runs all tests
 #   bash run.sh start    starts the HttpConnector stand-in and the SMTP server, then the feeder
 #   bash run.sh example  serves the AlbezaTools web example until Ctrl-C
-set -eu
+set -euo pipefail
 ROOT=$(cd "$(dirname "$0")" && pwd)
 RUN=$ROOT/.run
 WEB_PORT=8080
@@ -123,7 +123,9 @@ start_tds() {
 }
 
 run_tests() {
-	local xunit=$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe
+	local packages xunit
+	packages=$(dotnet nuget locals global-packages -l | sed 's/^global-packages: //')
+	xunit=$packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe
 	local status=0
 	mono "$xunit" "$ROOT/tests/bin/Debug/net48/BackEnd.Tests.dll" -parallel none -noshadow -noappdomain 2>&1 | tee "$RUN/tests.log" || status=$?
 	local total failed errors
