@@ -104,6 +104,7 @@ namespace BackEnd.Tests
 			Assert.Matches("name=\"Rows\\$ctl01\\$Active\" />", page);
 			Assert.Matches("<option selected=\"selected\" value=\"B\">Blue</option>", page);
 			Assert.Contains("name=\"Rows_ctl01_Size\" value=\"L\" checked>", page);
+			Page(new Uri(new Uri(Url), "images/Date_picker.gif").ToString(), null);
 		}
 
 		[Fact]

@@ -69,7 +69,24 @@
 	}
 </script>
 <html>
-<head><title>AlbezaTools example</title></head>
+<head>
+	<title>AlbezaTools example</title>
+	<script type="text/javascript">
+		// The date picker that eDateBox links to: asks for the date and writes it into the
+		// field named by its path under document, such as "forms[0].Rows_ctl00_Date".
+		function show_calendar2(field, value, defaultDate, format)
+		{
+			var answer = prompt("Date (" + format + "):", value != "" ? value : defaultDate);
+			if (answer == null)
+				return;
+			var target = document;
+			var names = field.replace(/\[(\d+)\]/g, ".$1").split(".");
+			for (var i = 0; i < names.length; i++)
+				target = target[names[i]];
+			target.value = answer;
+		}
+	</script>
+</head>
 <body>
 	<form runat="server">
 		<p>Signed in as <asp:Literal id="User" runat="server" />. <asp:Literal id="Greeting" runat="server" />.
