@@ -179,6 +179,24 @@ namespace BackEnd.Tests
 			Exception error = Assert.Throws<Exception>(() => _access.ExecuteCommand("INSERT INTO Missing VALUES (1)"));
 			Assert.IsType<OdbcException>(error.InnerException);
 		}
+
+		[Fact]
+		public void DataCommandUpdatesThroughPositionalMarkers()
+		{
+			_access.ExecuteCommand(Command("INSERT INTO Part (Name, Qty) VALUES (?, ?)", "gear", 2));
+			// The command brackets its columns in the SQL Server style, which MariaDB reads in
+			// this mode.
+			_access.ExecuteCommand("SET SESSION sql_mode = 'MSSQL'");
+			DataCommand dataCommand = new DataCommand("Part");
+			dataCommand.Parameters.Add("Id", 1, true);
+			dataCommand.Parameters.Add("Name", "belt");
+			dataCommand.Parameters.Add("Qty", 4);
+
+			Assert.Equal(1, _access.ExecuteScalar(dataCommand));
+			DataRow row = _access.Execute(Command("SELECT Name, Qty FROM Part")).Rows[0];
+			Assert.Equal("belt", row["Name"]);
+			Assert.Equal(4, Convert.ToInt32(row["Qty"]));
+		}
 	}
 
 	/// <summary>

@@ -137,6 +137,46 @@ namespace BackEnd.Tests
 			Assert.Contains("The application will automatically retry in 1s.", log);
 		}
 
+		/// <summary>
+		/// Console output that takes a file out of the import folder when the program announces a
+		/// retry, as the EDI system that reads the folder would.
+		/// </summary>
+		class ConsumeOnRetry : StringWriter
+		{
+			public string FilePath;
+
+			public override void Write(string value)
+			{
+				if (value.Contains("will automatically retry")) File.Delete(FilePath);
+			}
+		}
+
+		[Fact]
+		public void DownloadThatCannotBeMovedIsFetchedAgainOnRetry()
+		{
+			SaveConfig(Environment.GetEnvironmentVariable("FEEDER_SERVER"), "secret", 3, true);
+			Write(Path.Combine(_serverData, "A", "waiting", "in1.edi"), "order 1");
+			string imported = Path.Combine(_folder, "root", "A", "import", "in1.edi");
+			Write(imported, "order 0");
+			int mails = MailCount();
+			TextWriter console = Console.Out;
+			Console.SetOut(new ConsumeOnRetry { FilePath = imported });
+			try
+			{
+				new ClientMain().Start();
+			}
+			finally
+			{
+				Console.SetOut(console);
+			}
+
+			// The server keeps the file that the first pass could not move; the second pass
+			// brings it in and, being clean, ends the run without a mail.
+			Assert.Equal("order 1", File.ReadAllText(imported));
+			Assert.Equal(2, Regex.Matches(ApplicationLog(), "Connection name: test").Count);
+			Assert.Equal(mails, MailCount());
+		}
+
 		[Fact]
 		public void FailedRunMailsTheTemplateWithTheTrace()
 		{

@@ -96,6 +96,9 @@ namespace BackEnd.Tests
 			Assert.Equal(2, Utils.WeekOfYear(new DateTime(2021, 1, 4)));
 			Assert.Equal(1, Utils.WeekOfYear(new DateTime(2026, 1, 4)));
 			Assert.Equal(3, Utils.WeekOfYear(new DateTime(2024, 1, 15)));
+			// 2023 starts on a Sunday, which ends the first week.
+			Assert.Equal(1, Utils.WeekOfYear(new DateTime(2023, 1, 1)));
+			Assert.Equal(2, Utils.WeekOfYear(new DateTime(2023, 1, 8)));
 		}
 
 		[Fact]
@@ -147,6 +150,7 @@ namespace BackEnd.Tests
 			Assert.Equal("ext", Utils.GetFileExtension(@"c:\dir\f.ext"));
 			Assert.Equal("noext", Utils.GetFileExtension("noext"));
 			Assert.Equal(@"c:\dir\f", Utils.GetFileWoExtension(@"c:\dir\f.ext"));
+			Assert.Equal("noext", Utils.GetFileWoExtension("noext"));
 		}
 	}
 

@@ -6,6 +6,9 @@ using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
+using System.Web.UI.WebControls;
+using Albeza.Tools;
+using Albeza.Tools.Web.Security;
 using Xunit;
 
 namespace BackEnd.Tests
@@ -83,7 +86,8 @@ namespace BackEnd.Tests
 		[Fact]
 		public void NoOrWrongCredentialsAreChallenged()
 		{
-			foreach (string password in new string[] {null, "wrong"})
+			// The password runs to the end, past any colon.
+			foreach (string password in new string[] {null, "wrong", "PASSWORD_PLACEHOLDER:more"})
 			{
 				using (HttpWebResponse response = Send(Url, password == null ? null : "jdoe", password, null))
 				{
@@ -142,6 +146,38 @@ namespace BackEnd.Tests
 
 			Assert.Contains("Page valid: False", page);
 			Assert.Contains("The date must read dd/mm/yyyy.", page);
+		}
+	}
+
+	public class WebRuleTests
+	{
+		class AccountCheck : AuthBasic
+		{
+			public bool Accepts(string username, string password)
+			{
+				string[] groups;
+				return AuthenticateAgent(null, username, password, out groups);
+			}
+		}
+
+		[Fact]
+		public void WithoutAccountSettingsNoOneIsAccepted()
+		{
+			Assert.False(new AccountCheck().Accepts("jdoe", "PASSWORD_PLACEHOLDER"));
+		}
+
+		[Fact]
+		public void DropDownSelectValueLeavesOneItemSelected()
+		{
+			DropDownList list = new DropDownList();
+			list.Items.Add("A");
+			list.Items.Add("B");
+			Utils.DropDownSelectValue(list, "A");
+			Utils.DropDownSelectValue(list, "B");
+			Utils.DropDownSelectValue(list, "missing");
+
+			Assert.Equal("B", list.SelectedValue);
+			Assert.Single(list.Items.Cast<ListItem>().Where(item => item.Selected));
 		}
 	}
 }

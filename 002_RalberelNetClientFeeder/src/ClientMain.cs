@@ -41,8 +41,7 @@ namespace Ralberel.Net.Client.Feeder
 
 			// Initialise les variables de travail.
 			bool end = false;
-			// Stays true once set, so a later clean pass still ends in the retry branch until
-			// MaxRetry is reached and still sends the mail.
+			// Cleared at the start of each pass, so a clean pass ends the run without a mail.
 			bool error = false;
 			int step = 0;
 
@@ -75,6 +74,7 @@ namespace Ralberel.Net.Client.Feeder
 				// Counts passes, including the first one, so MaxRetry is the total number of
 				// attempts, not the number of retries.
 				step++;
+				error = false;
 
 				try
 				{
@@ -116,8 +116,8 @@ namespace Ralberel.Net.Client.Feeder
 								{
 									string dataPath = connection.LogPath;
 									// The name has minute precision, so two runs within the same
-									// minute write to the same file name and the later run
-									// replaces it.
+									// minute, or two connections sharing the folder, append to the
+									// same file.
 									string logFileName = Path.Combine(dataPath, DateTime.Now.ToString("yyyyMMdd-HHmm") + ".log");
 
 									// No log file is created, and the directory is not created,
@@ -129,19 +129,19 @@ namespace Ralberel.Net.Client.Feeder
 											Directory.CreateDirectory(dataPath);
 										}
 
-										StreamWriter file = new StreamWriter(logFileName);
-
-										foreach (MessageFile message in TransferedFiles)
+										using (StreamWriter file = new StreamWriter(logFileName, true))
 										{
-											file.Write(message.TimeStamp.ToString("yyyy/MM/dd HH:mm:ss") + "\t");
-											file.Write((message.Direction == TransferDirection.Send ? "Send\t" : "Receive\t"));
-											file.Write(message.FileName + "\t");
-											file.Write(message.ClientName + "\t");
-											file.WriteLine("Transferred");
-										}
+											foreach (MessageFile message in TransferedFiles)
+											{
+												file.Write(message.TimeStamp.ToString("yyyy/MM/dd HH:mm:ss") + "\t");
+												file.Write((message.Direction == TransferDirection.Send ? "Send\t" : "Receive\t"));
+												file.Write(message.FileName + "\t");
+												file.Write(message.ClientName + "\t");
+												file.WriteLine("Transferred");
+											}
 
-										file.Flush();
-										file.Close();
+											file.Flush();
+										}
 
 										script_Report("\r\n");
 										script_Report("Log file succefully created.\r\n");

@@ -35,10 +35,11 @@ namespace Ralberel.Net.Client.Feeder
 			IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetStore(IsolatedStorageScope.User | IsolatedStorageScope.Assembly, null, null);
 			try
 			{
-				IsolatedStorageFileStream isolatedStorageFileStream = new IsolatedStorageFileStream("Configuration.xml", FileMode.Open, FileAccess.Read, FileShare.Read, isolatedStorageFile);
-				// ReadSchema restores the column types saved by SaveDataSet with WriteSchema.
-				dataSet.ReadXml(isolatedStorageFileStream, XmlReadMode.ReadSchema);
-				isolatedStorageFileStream.Close();
+				using (IsolatedStorageFileStream isolatedStorageFileStream = new IsolatedStorageFileStream("Configuration.xml", FileMode.Open, FileAccess.Read, FileShare.Read, isolatedStorageFile))
+				{
+					// ReadSchema restores the column types saved by SaveDataSet with WriteSchema.
+					dataSet.ReadXml(isolatedStorageFileStream, XmlReadMode.ReadSchema);
+				}
 			}
 			catch
 			{

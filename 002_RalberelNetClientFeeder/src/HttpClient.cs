@@ -221,17 +221,16 @@ namespace Ralberel.Net.Client.Feeder
 						throw new Exception("The file '" + file + "' does not resolve to a path inside " + _httpConnection.RootPath);
 					}
 
-					// The hash is taken from the decoded bytes, so the server can check what was
-					// actually received.
-					string md5 = WriteBase64File(base64File, tempFile);
 					try
 					{
-						// Confirming on the server comes before the move. If the move fails
-						// afterwards, the temp file is removed while the server has already been
-						// told the file was received.
-						httpConnector.DeleteFile(file, md5);
+						// The hash is taken from the decoded bytes, so the server can check what
+						// was actually received.
+						string md5 = WriteBase64File(base64File, tempFile);
+						// The file is moved into place before the server is told it was received,
+						// so a failed write or move leaves the server's copy for the next pass.
 						Directory.CreateDirectory(importPath);
 						File.Move(tempFile, filePath);
+						httpConnector.DeleteFile(file, md5);
 
 						Write("Download of the file '" + tmp[1] + "' from " + tmp[0] + " OK", true);
 						Transfered(new MessageFile(tmp[1], tmp[0], TransferDirection.Receive));
@@ -348,13 +347,13 @@ namespace Ralberel.Net.Client.Feeder
 			{
 				fileToWrite = System.Convert.FromBase64String(base64File);				
 			}
-			catch (System.ArgumentNullException) 
+			catch (System.ArgumentNullException e) 
 			{
-				System.Console.WriteLine("Base 64 string is null.");
+				throw new Exception("Base 64 string is null.", e);
 			}
-			catch (System.FormatException) 
+			catch (System.FormatException e) 
 			{
-				System.Console.WriteLine("Base 64 string length is not 4 or is not an even multiple of 4.");
+				throw new Exception("Base 64 string length is not 4 or is not an even multiple of 4.", e);
 			}
 
 			System.Security.Cryptography.MD5CryptoServiceProvider md5 = new System.Security.Cryptography.MD5CryptoServiceProvider();
@@ -370,13 +369,14 @@ namespace Ralberel.Net.Client.Feeder
 
 			try 
 			{
-				FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write);
-				fs.Write(fileToWrite, 0, fileToWrite.Length);
-				fs.Close();
+				using (FileStream fs = new FileStream(filePath, FileMode.Create, FileAccess.Write))
+				{
+					fs.Write(fileToWrite, 0, fileToWrite.Length);
+				}
 			}
 			catch (Exception e) 
 			{
-				System.Console.WriteLine("{0}",e.Message);
+				throw new Exception("An error occurs during the writing of the file: " + filePath, e);
 			}
 			return hash;
 		}

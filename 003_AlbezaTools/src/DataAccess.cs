@@ -304,12 +304,12 @@ namespace Albeza.Tools
 			commandTextUpdate   = commandTextUpdate.Remove(commandTextUpdate.Length - 2, 2);
 
 			// final дээр insert эсвэл update =) нь байдаг
-			if((int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
+			if(identity == null || (int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
 			{
 				commandText = "INSERT INTO " + dataCommand.TableName + " (" + commandTextParams + ") VALUES (" + commandTextValues + ")";
-				// IDENT_CURRENT returns the table's latest identity from any session, and the
-				// scalar result is converted to int as the new record's key.
-				commandText += " SELECT IDENT_CURRENT('" + dataCommand.TableName + "')";
+				// SCOPE_IDENTITY returns the identity this batch inserted, not another session's,
+				// and the scalar result is converted to int as the new record's key.
+				commandText += " SELECT SCOPE_IDENTITY()";
 				
 				command.CommandText = commandText;
 				returnValue = ExecuteScalar(command);

@@ -266,7 +266,7 @@ namespace Albeza.Tools
 			commandTextUpdate   = commandTextUpdate.Remove(commandTextUpdate.Length - 2, 2);
 
 			// final дээр insert эсвэл update =) нь байдаг
-			if((int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
+			if(identity == null || (int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
 			{
 				// The INSERT and the SELECT are sent as one batch, so LAST_INSERT_ID reads the id
 				// generated on this same connection.

@@ -218,20 +218,21 @@ namespace Albeza.Tools
 			string commandTextValues= "";
 			string commandTextUpdate= "";
 
-			// Parameters are added with @ names and the command text uses @ placeholders and
-			// bracketed columns in the SQL Server style; the ODBC driver must accept that syntax.
+			// ODBC binds parameters by position to ? markers, so they are added in the order of the
+			// markers: the columns here, the identity after them for an update. Columns are bracketed
+			// in the SQL Server style; the ODBC driver must accept that syntax.
 			foreach(Data.Parameter param in dataCommand.Parameters)
 			{
 				// Эхлээд командын объект дотор параметрүүдээ хийнэ
-				if(!param.IsIdentity || (int)param.Value != 0)
+				if(!param.IsIdentity)
 					command.Parameters.Add("@"+param.Name, param.Value);
 
 				// identity утга харгалзах таблицын primary key байгаа бол түүнийг update болон insert дээр оруулахгүй
 				if(!param.IsIdentity) 
 				{
 					commandTextParams += "[" + param.Name + "], ";
-					commandTextValues += "@" + param.Name + ", ";
-					commandTextUpdate += "[" + param.Name + "] = @" + param.Name + ", ";
+					commandTextValues += "?, ";
+					commandTextUpdate += "[" + param.Name + "] = ?, ";
 				}
 			}
 			// Removes the trailing ", "; with no non-identity parameters the empty string makes
@@ -241,20 +242,21 @@ namespace Albeza.Tools
 			commandTextUpdate   = commandTextUpdate.Remove(commandTextUpdate.Length - 2, 2);
 
 			// final дээр insert эсвэл update =) нь байдаг
-			if((int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
+			if(identity == null || (int)identity.Value == 0)	// ямар нэг утга өгөөгүй бол insert-ийг сонгох (Constructor)
 			{
 				commandText = "INSERT INTO " + dataCommand.TableName + " (" + commandTextParams + ") VALUES (" + commandTextValues + ")";
-				// IDENT_CURRENT is a SQL Server function, so inserts only return a key when the
-				// data source is SQL Server.
-				commandText += " SELECT IDENT_CURRENT('" + dataCommand.TableName + "')";
+				// SCOPE_IDENTITY is a SQL Server function, so inserts only return a key when the
+				// data source is SQL Server. It reads the identity this batch inserted.
+				commandText += " SELECT SCOPE_IDENTITY()";
 				
 				command.CommandText = commandText;
 				returnValue = ExecuteScalar(command);
 			}
 			else							// тухайн утгаар нь update хийнэ
 			{
-				commandText = "UPDATE " + dataCommand.TableName + " SET " + commandTextUpdate + " WHERE ([" + identity.Name + "] = @" + identity.Name + ")";
+				commandText = "UPDATE " + dataCommand.TableName + " SET " + commandTextUpdate + " WHERE ([" + identity.Name + "] = ?)";
 				command.CommandText = commandText;
+				command.Parameters.Add("@"+identity.Name, identity.Value);
 				this.ExecuteCommand(command);
 				
 				// An update returns the caller's identity value unchanged.

@@ -253,8 +253,8 @@ namespace Albeza.Tools
 			
 			int firstDay = (int)beginYear.DayOfWeek;
 			// firstWeekDay is the day of the year on which the first Sunday falls. DayOfWeek
-			// counts Sunday as 0.
-			int firstWeekDay = 7 - (firstDay - 1);
+			// counts Sunday as 0, so a year that starts on a Sunday gives day 1.
+			int firstWeekDay = (7 - firstDay) % 7 + 1;
 			int currentYearDay = dDate.DayOfYear;
 			int diffDay = currentYearDay - firstWeekDay;
 			int weeks = diffDay / 7;
@@ -397,7 +397,9 @@ namespace Albeza.Tools
 		/// <returns>Chemin du fichier sans extension<example>C:\repertoire\fichier</example></returns>
 		public static string GetFileWoExtension(string sFileName) {
 			int lastpointIndex = sFileName.LastIndexOf( "." );
-			// Without a dot, Substring(0, -1) throws.
+			// Without a dot, the whole name is returned.
+			if (lastpointIndex < 0)
+				return sFileName;
 			return sFileName.Substring( 0, lastpointIndex );
 		}
 		
@@ -814,7 +816,7 @@ namespace Albeza.Tools
 		/// <param name="date">La date à convertir</param>
 		/// <returns>La date convertie</returns>
 		public static string DisplayShortDate(DateTime date) {
-			return date.ToString("dd/MM/yyyy");
+			return date.ToString("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 		}
 
 
@@ -864,9 +866,13 @@ namespace Albeza.Tools
 		
 		public static void DropDownSelectValue(DropDownList ddl, string sValue) {
 			try {
-				// A value not in the list makes FindByValue return null; the exception is
-				// swallowed and the selection is left unchanged.
-				ddl.Items.FindByValue(sValue).Selected = true;
+				// A value not in the list makes FindByValue return null and leaves the selection
+				// unchanged. Otherwise the earlier selection is cleared, as a DropDownList holds one.
+				ListItem item = ddl.Items.FindByValue(sValue);
+				if (item != null) {
+					ddl.ClearSelection();
+					item.Selected = true;
+				}
 			}
 			catch {
 				

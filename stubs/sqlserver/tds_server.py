@@ -148,7 +148,7 @@ class Reader:
 
 def statements(sql):
 	"""Splits a batch into its statements: at semicolons, and where a statement keyword starts a
-	new statement without one, as in "INSERT ... VALUES (...) SELECT IDENT_CURRENT('T')"."""
+	new statement without one, as in "INSERT ... VALUES (...) SELECT SCOPE_IDENTITY()"."""
 	parts, start, depth = [], 0, 0
 	for match in re.finditer(r"'(?:[^']|'')*'|\[[^\]]*\]|--[^\n]*|[();]|\b(SELECT|INSERT|UPDATE|DELETE|CREATE|DROP|ALTER)\b", sql, re.I):
 		text = match.group(0)
@@ -174,7 +174,7 @@ def statements(sql):
 def translate(sql):
 	"""The few T-SQL forms that SQLite writes otherwise."""
 	sql = re.sub(r"\bINT(EGER)?\s+IDENTITY\s*\(\s*\d+\s*,\s*\d+\s*\)(\s+NOT\s+NULL)?\s+PRIMARY\s+KEY", "INTEGER PRIMARY KEY AUTOINCREMENT", sql, flags=re.I)
-	sql = re.sub(r"\bIDENT_CURRENT\s*\(\s*'([^']*)'\s*\)", r"(SELECT seq FROM sqlite_sequence WHERE name = '\1')", sql, flags=re.I)
+	sql = re.sub(r"\bSCOPE_IDENTITY\s*\(\s*\)", "last_insert_rowid()", sql, flags=re.I)
 	return sql
 
 

@@ -92,11 +92,12 @@ namespace Ralberel.Net.Client.Feeder.Config
 			DataSet dataSet = new DataSet("Configuration");
 			try
 			{
-				Stream s=File.OpenRead("Configuration.xml");
-				// ReadSchema uses the inline schema that Save writes, so column types come back as
-				// written.
-				dataSet.ReadXml(s,System.Data.XmlReadMode.ReadSchema);
-				s.Close();
+				using (Stream s=File.OpenRead("Configuration.xml"))
+				{
+					// ReadSchema uses the inline schema that Save writes, so column types come back
+					// as written.
+					dataSet.ReadXml(s,System.Data.XmlReadMode.ReadSchema);
+				}
 			}
 			catch(Exception)
 			{

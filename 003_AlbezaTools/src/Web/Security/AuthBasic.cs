@@ -39,8 +39,8 @@ namespace Albeza.Tools.Web.Security
 	            
                 
 			authStr = authStr.Trim();
-			// The header must begin with "Basic".
-			if (authStr.IndexOf("Basic", 0) != 0)
+			// The header must begin with "Basic " and carry something after the space.
+			if (authStr.IndexOf("Basic ", 0) != 0)
 			{
 				AccessDenied(app);
 				return;
@@ -53,13 +53,27 @@ namespace Albeza.Tools.Web.Security
 			string [] userGroups;
 			// "Basic " is 6 characters (5 letters and a space), so Substring(6) leaves only the
 			// Base64 user:password part.
-			byte [] myBytes = Convert.FromBase64String(authStr.Substring(6));
+			byte [] myBytes;
+			try
+			{
+				myBytes = Convert.FromBase64String(authStr.Substring(6));
+			}
+			catch (FormatException)
+			{
+				AccessDenied(app);
+				return;
+			}
 			// ASCII decoding turns bytes above 127 into '?'.
 			ASCIIEncoding decoder=new ASCIIEncoding();
 			unencoded=decoder.GetString(myBytes);
 	            
-			// parse user name and password
-			userPass = unencoded.Split(':');
+			// parse user name and password; the password runs from the first colon to the end
+			userPass = unencoded.Split(new char[] {':'}, 2);
+			if (userPass.Length < 2)
+			{
+				AccessDenied(app);
+				return;
+			}
 			username = userPass[0];
 			password = userPass[1];
 	            
@@ -113,11 +127,11 @@ namespace Albeza.Tools.Web.Security
 		/// </summary>
 		protected  virtual bool AuthenticateAgent(HttpApplication app, string username, string password, out string [] groups)
 		{
-			// dummy code
+			// The one account comes from the app settings; without them no one is accepted.
 			string [] userGroups = {"Admin","Users"};
 			groups = userGroups;
 
-			if (username=="jdoe" && password=="PASSWORD_PLACEHOLDER")
+			if (username==ConfigurationSettings.AppSettings["HTTPAuth.Components.AuthBasic_User"] && password==ConfigurationSettings.AppSettings["HTTPAuth.Components.AuthBasic_Password"])
 				return true;
 			return false;
 		}

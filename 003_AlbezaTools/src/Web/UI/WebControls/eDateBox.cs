@@ -76,7 +76,7 @@ namespace Albeza.Tools.Web.UI.WebControls
 				anchor.Controls.Add (img);
 				// The page's show_calendar2 script receives the field path, current value, default
 				// date and format.
-				anchor.HRef = "JavaScript:show_calendar2('forms[0]." + ClientID + "', document.forms[0]." + ClientID + ".value, '" + DefaultDate.ToString ("dd/MM/yyyy") + "','dd/mm/yyyy' )";
+				anchor.HRef = "JavaScript:show_calendar2('forms[0]." + ClientID + "', document.forms[0]." + ClientID + ".value, '" + DefaultDate.ToString ("dd/MM/yyyy", System.Globalization.CultureInfo.InvariantCulture) + "','dd/mm/yyyy' )";
 				img.Border = 0;
 				// This path is relative, so it resolves against the page's URL.
 				img.Src = "images/Date_picker.gif";
