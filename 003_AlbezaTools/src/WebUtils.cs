@@ -13,8 +13,7 @@ namespace Albeza.Tools
 		public static HyperLink BindHyperLink(RepeaterItem item, string controlName){
 			// FindControl returns null for an unknown ID. Overloads that set properties then throw
 			// NullReferenceException.
-			HyperLink hyperlinkSanta = (HyperLink) item.FindControl(controlName);
-			return hyperlinkSanta;
+			return (HyperLink) item.FindControl(controlName);
 		}
 		
 		public static HyperLink BindHyperLink(RepeaterItem item, string controlName, string text, string navigateUrl){
@@ -25,45 +24,39 @@ namespace Albeza.Tools
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eDateBox BindDate(RepeaterItem item, string controlName){
-			Albeza.Tools.Web.UI.WebControls.eDateBox textBoxSanta = (Albeza.Tools.Web.UI.WebControls.eDateBox) item.FindControl(controlName);
-			return textBoxSanta;
+			return (Albeza.Tools.Web.UI.WebControls.eDateBox) item.FindControl(controlName);
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eRadioGroup BindRadioGroup(RepeaterItem item, string controlName){
-			Albeza.Tools.Web.UI.WebControls.eRadioGroup radioGroupSanta = (Albeza.Tools.Web.UI.WebControls.eRadioGroup) item.FindControl(controlName);
-			return radioGroupSanta;
+			return (Albeza.Tools.Web.UI.WebControls.eRadioGroup) item.FindControl(controlName);
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eTextBox BindTextBox(RepeaterItem item, string controlName){
-			Albeza.Tools.Web.UI.WebControls.eTextBox textBoxSanta = (Albeza.Tools.Web.UI.WebControls.eTextBox) item.FindControl(controlName);
-			return textBoxSanta;
+			return (Albeza.Tools.Web.UI.WebControls.eTextBox) item.FindControl(controlName);
 		}
 		
 		public static Literal BindLiteral(RepeaterItem item, string controlName){
-			Literal literalSanta = (Literal)item.FindControl(controlName);
-			return literalSanta;
+			return (Literal)item.FindControl(controlName);
 		}
 		
 		public static Literal BindLiteral(RepeaterItem item, string controlName, string text){
-			Literal litteral = BindLiteral(item, controlName);
-			litteral.Text = text;
-			return litteral;
+			Literal literal = BindLiteral(item, controlName);
+			literal.Text = text;
+			return literal;
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eCheckBox BindCheckBox(RepeaterItem item, string controlName){
-			Albeza.Tools.Web.UI.WebControls.eCheckBox checkBoxSanta = (Albeza.Tools.Web.UI.WebControls.eCheckBox) item.FindControl(controlName);
-			return checkBoxSanta;
+			return (Albeza.Tools.Web.UI.WebControls.eCheckBox) item.FindControl(controlName);
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eCheckBox BindCheckBox(RepeaterItem item, string controlName, bool isChecked){
-			Albeza.Tools.Web.UI.WebControls.eCheckBox checkBoxsanta = BindCheckBox(item, controlName);
-			checkBoxsanta.Checked = isChecked;
-			return checkBoxsanta;
+			Albeza.Tools.Web.UI.WebControls.eCheckBox checkBox = BindCheckBox(item, controlName);
+			checkBox.Checked = isChecked;
+			return checkBox;
 		}
 		
 		public static Albeza.Tools.Web.UI.WebControls.eDropDownList BindDropDownList(RepeaterItem item, string controlName){
-			Albeza.Tools.Web.UI.WebControls.eDropDownList dropdownSanta = (Albeza.Tools.Web.UI.WebControls.eDropDownList) item.FindControl(controlName);
-			return dropdownSanta;
+			return (Albeza.Tools.Web.UI.WebControls.eDropDownList) item.FindControl(controlName);
 		}
 		
 		/// <summary>
