@@ -55,13 +55,10 @@ namespace Albeza.Tools
 		public static string Replace(string original, string oldValue, string newValue) {
 			string newString = "";
 
-			string scake = original.ToLower();
-			string ratio = oldValue.ToLower();
-			// chunks and chunkStringArray are never read.
-			string[] chunks = scake.Split( ratio.ToCharArray() );			
-			string[] chunkStringArray = chunks;
+			string lowerOriginal = original.ToLower();
+			string lowerOldValue = oldValue.ToLower();
 			
-			int startIndex = scake.IndexOf(ratio, 0);
+			int startIndex = lowerOriginal.IndexOf(lowerOldValue, 0);
 			int chunkIndex = 0;
 			
 			// string-based replacement:
@@ -71,11 +68,11 @@ namespace Albeza.Tools
 					chunkIndex = original.Length;
 				}
 				else {
-					// chunkIndex moves by oldValue.Length. It stays aligned with scake only while
-					// ToLower keeps the string's length.
+					// chunkIndex moves by oldValue.Length. It stays aligned with lowerOriginal only
+					// while ToLower keeps the string's length.
 					newString += original.Substring(chunkIndex, startIndex-chunkIndex) + newValue;
 					chunkIndex = startIndex + oldValue.Length;
-					startIndex = scake.IndexOf(ratio, chunkIndex);
+					startIndex = lowerOriginal.IndexOf(lowerOldValue, chunkIndex);
 				}
 			}
 			
@@ -182,7 +179,7 @@ namespace Albeza.Tools
 				if ((b < 91) || (b > 96)) {
 					// Leaves out 73 and 108 ("I" and "l").
 					if ((b != 73) && (b != 108)) {
-						byteArray[c] = Convert.ToByte(b);
+						byteArray[c] = b;
 						c++;
 					}
 				}
@@ -374,8 +371,8 @@ namespace Albeza.Tools
 		
 		public static string GetPath(string sFilePath) {
 			int lastIndex = sFilePath.LastIndexOf("\\");
-			 // Without a backslash, LastIndexOf returns -1 and Substring throws.
-			 return sFilePath.Substring(0, lastIndex);;
+			// Without a backslash, LastIndexOf returns -1 and Substring throws.
+			return sFilePath.Substring(0, lastIndex);
 		}
 		
 		/// <summary>
@@ -456,7 +453,7 @@ namespace Albeza.Tools
 			try {
 				// Conversion follows the current thread culture, so the decimal separator depends
 				// on it. Convert.ToSingle(null) returns 0, so null counts as a float.
-				float X =Convert.ToSingle(Value);
+				Convert.ToSingle(Value);
 				return true;
 			}
 			catch {
@@ -642,7 +639,7 @@ namespace Albeza.Tools
 		/// <returns>True si le string peut être converti en date, False sinon</returns>
 		public static bool IsDate(string dateString) {
 			try {
-				DateTime date = ToDate(dateString);
+				ToDate(dateString);
 			}
 			catch {
 				return false;
@@ -665,8 +662,8 @@ namespace Albeza.Tools
 				return false;
 			string[] emailTable = emailValue.Split("@".ToCharArray());
 			if (emailTable.Length == 2) {
-				string[] dummy = emailTable[1].Split(".".ToCharArray());
-				if (dummy.Length < 2)
+				string[] domainParts = emailTable[1].Split(".".ToCharArray());
+				if (domainParts.Length < 2)
 					return false;
 			} else {
 				return false;
@@ -681,7 +678,7 @@ namespace Albeza.Tools
 		/// <returns>True si la valeur est convertible en Entier, False sinon</returns>
 		public static bool IsInt(object Value) {
 			try {
-				int X =Convert.ToInt32(Value);
+				Convert.ToInt32(Value);
 				return true;
 			}
 			catch {
@@ -716,11 +713,10 @@ namespace Albeza.Tools
 
 			// The ASCII encoder replaces each character outside ASCII with "?". The buffer has one
 			// byte per UTF-16 unit, which fits because ASCII writes one byte for each.
-			int bytesEncodedUsed = encoder.GetBytes(text.ToCharArray(), 0, text.Length, bytes, 0, true);
+			encoder.GetBytes(text.ToCharArray(), 0, text.Length, bytes, 0, true);
 
 			foreach (byte c in bytes) {
-				char b = (char)c;
-				ls_Return += b;
+				ls_Return += (char)c;
 			}
 			return ls_Return;
 		}
