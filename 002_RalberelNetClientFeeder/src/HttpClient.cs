@@ -191,16 +191,17 @@ namespace Ralberel.Net.Client.Feeder
 			//
 
 			Write("Downloading of the list of awaiting files ...", false);
-			string[] files2 = httpConnector.GetFiles();
+			string[] awaitingFiles = httpConnector.GetFiles();
 			Write("Download of the list of awaiting files OK", true);
 
-			if (files2.Length > 0)
-				foreach(string file in files2)
+			if (awaitingFiles.Length > 0)
+				foreach(string file in awaitingFiles)
 				{
-					// Expects exactly "client/fileName"; a name without "/" makes tmp[1] throw.
-					string[] tmp = file.Split("/".ToCharArray());
+					// Expects exactly "client/fileName"; a name without "/" makes clientAndFile[1]
+					// throw.
+					string[] clientAndFile = file.Split("/".ToCharArray());
 					
-					Write("Downloading of the file '" + tmp[1] + "' from " + tmp[0] + " ...", false);
+					Write("Downloading of the file '" + clientAndFile[1] + "' from " + clientAndFile[0] + " ...", false);
 					//
 					// Read the content of the file
 					//
@@ -211,8 +212,8 @@ namespace Ralberel.Net.Client.Feeder
 					// Create the file path
 					//
 					string tempFile = Path.Combine(System.Environment.CurrentDirectory, Guid.NewGuid().ToString() + ".tmp");
-					string importPath = Albeza.Tools.Utils.MakeFilePath(new string[] {_httpConnection.RootPath, tmp[0], importFolder}, Path.DirectorySeparatorChar == '/');
-					string filePath = Albeza.Tools.Utils.MakeFilePath(new string[] {importPath, tmp[1]}, Path.DirectorySeparatorChar == '/');
+					string importPath = Albeza.Tools.Utils.MakeFilePath(new string[] {_httpConnection.RootPath, clientAndFile[0], importFolder}, Path.DirectorySeparatorChar == '/');
+					string filePath = Albeza.Tools.Utils.MakeFilePath(new string[] {importPath, clientAndFile[1]}, Path.DirectorySeparatorChar == '/');
 
 					// Both the client folder and the file must stay inside the root before
 					// anything is written.
@@ -232,8 +233,8 @@ namespace Ralberel.Net.Client.Feeder
 						File.Move(tempFile, filePath);
 						httpConnector.DeleteFile(file, md5);
 
-						Write("Download of the file '" + tmp[1] + "' from " + tmp[0] + " OK", true);
-						Transfered(new MessageFile(tmp[1], tmp[0], TransferDirection.Receive));
+						Write("Download of the file '" + clientAndFile[1] + "' from " + clientAndFile[0] + " OK", true);
+						Transfered(new MessageFile(clientAndFile[1], clientAndFile[0], TransferDirection.Receive));
 
 					}
 					catch (Exception e)
@@ -242,7 +243,7 @@ namespace Ralberel.Net.Client.Feeder
 						{
 							File.Delete(tempFile);
 						}
-						throw new Exception("An error occurs during the download of the file '" + tmp[1] + "' from " + tmp[0], e);
+						throw new Exception("An error occurs during the download of the file '" + clientAndFile[1] + "' from " + clientAndFile[0], e);
 					}
 				}
 			else 
@@ -406,7 +407,7 @@ namespace Ralberel.Net.Client.Feeder
 			{
 				// "\r" returns to the line start and padding to 79 characters overwrites the
 				// previous text. A "...OK" line can then replace its "..." line on the console.
-				Report("\r" + message + new String(" ".ToCharArray()[0], Math.Max(0, 79 - message.Length)));
+				Report("\r" + message + new String(' ', Math.Max(0, 79 - message.Length)));
 				if (isCR)
 				{
 					Report("\r\n");

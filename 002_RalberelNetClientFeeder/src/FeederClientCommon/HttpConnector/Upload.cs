@@ -84,7 +84,7 @@ namespace FeederClientCommon.HttpConnector {
         [System.Web.Services.Protocols.SoapDocumentMethodAttribute("http://tempuri.org/DeleteFile", RequestNamespace="http://tempuri.org/", ResponseNamespace="http://tempuri.org/", Use=System.Web.Services.Description.SoapBindingUse.Literal, ParameterStyle=System.Web.Services.Protocols.SoapParameterStyle.Wrapped)]
         public void DeleteFile(string filePath, string hash) {
             // Confirms a download by sending the path together with the hash of the received
-            // bytes. HttpClient calls this before moving the file into place.
+            // bytes. HttpClient calls this once the file is moved into place.
             this.Invoke("DeleteFile", new object[] {
                         filePath,
                         hash});
