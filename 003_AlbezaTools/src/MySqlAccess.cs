@@ -254,9 +254,9 @@ namespace Albeza.Tools
 				// identity утга харгалзах таблицын primary key байгаа бол түүнийг update болон insert дээр оруулахгүй
 				if(!param.IsIdentity) 
 				{
-					commandTextParams += "" + param.Name + ", ";
+					commandTextParams += param.Name + ", ";
 					commandTextValues += "?" + param.Name + ", ";
-					commandTextUpdate += "" + param.Name + " = ?" + param.Name + ", ";
+					commandTextUpdate += param.Name + " = ?" + param.Name + ", ";
 				}
 			}
 			// Trims the trailing ", "; a command with only an identity parameter leaves an empty

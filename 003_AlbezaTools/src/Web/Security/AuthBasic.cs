@@ -128,8 +128,7 @@ namespace Albeza.Tools.Web.Security
 		protected  virtual bool AuthenticateAgent(HttpApplication app, string username, string password, out string [] groups)
 		{
 			// The one account comes from the app settings; without them no one is accepted.
-			string [] userGroups = {"Admin","Users"};
-			groups = userGroups;
+			groups = new string [] {"Admin","Users"};
 
 			if (username==ConfigurationSettings.AppSettings["HTTPAuth.Components.AuthBasic_User"] && password==ConfigurationSettings.AppSettings["HTTPAuth.Components.AuthBasic_Password"])
 				return true;
