@@ -33,8 +33,8 @@ install() {
 
 build() {
 	dotnet build "$ROOT/BackEnd.slnx" -nologo -v q -clp:ErrorsOnly
-	mkdir -p "$ROOT/003_AlbezaTools/example/bin"
-	cp "$ROOT/003_AlbezaTools/bin/Debug/net48/AlbezaTools.dll" "$ROOT/003_AlbezaTools/example/bin/"
+	mkdir -p "$ROOT/AlbezaTools/example/bin"
+	cp "$ROOT/AlbezaTools/bin/Debug/net48/AlbezaTools.dll" "$ROOT/AlbezaTools/example/bin/"
 }
 
 # Runs a command in the background and keeps its id, so stop ends only what was started here.
@@ -91,7 +91,7 @@ start_web() {
 	}
 	EOF
 	background fastcgi fastcgi-mono-server4 --socket=tcp:127.0.0.1:$FASTCGI_PORT \
-		--applications=/httpconnector:"$ROOT/stubs/HttpConnector",/example:"$ROOT/003_AlbezaTools/example"
+		--applications=/httpconnector:"$ROOT/stubs/HttpConnector",/example:"$ROOT/AlbezaTools/example"
 	background nginx nginx -c "$RUN/nginx.conf" -p "$RUN/nginx"
 	wait_for_port $FASTCGI_PORT
 	wait_for_port $WEB_PORT
@@ -157,7 +157,7 @@ case "${1:-}" in
 		start_smtp
 		# One client with a file waiting on the server and a file to send from the feeder.
 		stamp=$(date +%Y%m%d%H%M%S)
-		program=$ROOT/001_FeederClientConsole/bin/Debug/net48
+		program=$ROOT/FeederClientConsole/bin/Debug/net48
 		mkdir -p "$HTTPCONNECTOR_DATA/ACME/waiting" "$program/feeder/ACME/export"
 		echo "UNH+1+ORDERS:D:96A:UN'" >"$HTTPCONNECTOR_DATA/ACME/waiting/order-$stamp.edi"
 		echo "UNH+1+INVOIC:D:96A:UN'" >"$program/feeder/ACME/export/invoice-$stamp.edi"
